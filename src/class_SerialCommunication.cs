@@ -37,6 +37,10 @@ namespace TelraDor
         {
             serialBufferString = "";
         }
+        public string getBuffer()
+        {
+            return serialBufferString;
+        }
 
         /// <summary>
         /// Each entry is { "COMx (type)", version text }; the version stays "" for ports that were
@@ -68,16 +72,16 @@ namespace TelraDor
         public List<string> SerialPortSearch()
         {
             reset_ports();
-            // Sorting parses the text after "COM" as an integer, so COM10 comes after COM9; a name
-            // with any other prefix would throw.
-            return SerialPort.GetPortNames().Distinct().OrderBy(c => int.Parse(c.Replace("COM", ""))).ToList();
+            // Sorting by length first, then by name, so COM10 comes after COM9; names with any other
+            // prefix sort the same way.
+            return SerialPort.GetPortNames().Distinct().OrderBy(c => c.Length).ThenBy(c => c).ToList();
         }
 
         // search for hardware, return hardware type
         public string SerialAutoSearch(bool tryConnect)
         {
             // Every port is opened in turn, which closes the port from the previous loop pass.
-            List<string> portNames = SerialPort.GetPortNames().Distinct().OrderBy(c => int.Parse(c.Replace("COM", ""))).ToList();
+            List<string> portNames = SerialPort.GetPortNames().Distinct().OrderBy(c => c.Length).ThenBy(c => c).ToList();
             string hardwareType = "";
             foreach (string port in portNames)
             {
@@ -136,6 +140,13 @@ namespace TelraDor
                 ResetSerialPort();
                 serialPort.Close();
             }
+        }
+
+        // connects to the get_ports() entry at index and keeps the port open, returns the device type
+        public string connectPort(int index)
+        {
+            selectedPort = index;
+            return SerialConnect(allPorts[index][0].Split(' ')[0], false);
         }
 
         // returns the device type of a valid device
