@@ -111,7 +111,7 @@ namespace TelraDor
         {
             MessageBox.Show(myRegCom.Val_Language == "german" ? Properties.Resources.instructions_de : Properties.Resources.instructions_en, btn_Help.Text);
         }
-    
+
         void btn_Search_Click(object sender, EventArgs e)
         {
             Cursor = Cursors.WaitCursor;
