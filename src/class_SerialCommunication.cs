@@ -86,12 +86,13 @@ namespace TelraDor
             foreach (string port in portNames)
             {
                 // extract deviceType and transceiver
-                hardwareType = tryConnect ? SerialConnect(port, true) : string.Empty;
+                string portType = tryConnect ? SerialConnect(port, true) : string.Empty;
 
                 // if there is a deviceType
-                if (hardwareType != string.Empty)
+                if (portType != string.Empty)
                 {
-                    allPorts.Add(new string[] { port + " (" + hardwareType + ")", "" });
+                    hardwareType = portType;
+                    allPorts.Add(new string[] { port + " (" + portType + ")", "" });
                     // get software version
                     int ctrlr_version = getControllerCodeVersion();
                     int i = 0;
@@ -114,8 +115,7 @@ namespace TelraDor
                 }
                 closeSerialPort();
             }
-            // Only the result of the last port is returned, so a device found earlier is reported
-            // as "" if a later port fails.
+            // The type of the last port with a device is returned, "" if no port had one.
             return hardwareType;
 
         }
@@ -134,9 +134,10 @@ namespace TelraDor
         {
             if (serialPort != null && serialPort.IsOpen)
             {
-                // Tells the device to end the session before the local buffers are dropped and the
-                // port is closed.
+                // Tells the device to end the session and waits until that line has left the output
+                // buffer before the local buffers are dropped and the port is closed.
                 serialPort.WriteLine("CAN_closeCON_"); // close connection to controller
+                for (int i = 0; serialPort.BytesToWrite > 0 && i < serialPort.WriteTimeout; i++) Thread.Sleep(1);
                 ResetSerialPort();
                 serialPort.Close();
             }
@@ -238,7 +239,7 @@ namespace TelraDor
         /// </summary>
         public void readSerialData()
         {
-            if (serialPort.IsOpen)
+            if (serialPort != null && serialPort.IsOpen)
             {
                 if (serialPort.BytesToRead > 0)
                 {
@@ -276,7 +277,7 @@ namespace TelraDor
         // get the code version of the controller
         public int getControllerCodeVersion()
         {
-            if ((serialPort.IsOpen))
+            if (serialPort != null && serialPort.IsOpen)
             {
                 try
                 {

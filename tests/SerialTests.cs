@@ -27,9 +27,10 @@ namespace TelraDor.Tests
         {
             class_SerialCommunication serialCom = new class_SerialCommunication();
             serialCom.reset_ports();
-            serialCom.SerialAutoSearch(true);
+            Assert.Equal("CAN2", serialCom.SerialAutoSearch(true));
             List<string[]> ports = serialCom.get_ports();
             int index = ports.FindIndex(p => p[0] == "/dev/ttyUSB0 (CAN2)");
+            Assert.True(index < ports.Count - 1); // a port without a device follows
             Assert.Equal("1203", ports[index][1]);
             Assert.All(ports.Where((p, i) => i != index), p => Assert.EndsWith(" (Unknown device)", p[0]));
 
@@ -52,9 +53,14 @@ namespace TelraDor.Tests
         }
 
         [Fact]
-        public void NoOpenPortGivesNoSerialNumber()
+        public void NoOpenPortGivesNoSerialNumberVersionOrData()
         {
-            Assert.Equal("", new class_SerialCommunication().getSerialNumber());
+            class_SerialCommunication serialCom = new class_SerialCommunication();
+            Assert.Equal("", serialCom.getSerialNumber());
+            Assert.Equal(0, serialCom.getControllerCodeVersion());
+            serialCom.resetBuffer();
+            serialCom.readSerialData();
+            Assert.Equal("", serialCom.getBuffer());
         }
     }
 }
