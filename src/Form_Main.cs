@@ -1,5 +1,3 @@
-#nullable disable
-
 using System;
 using System.Drawing;
 using System.Windows.Forms;

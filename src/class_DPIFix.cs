@@ -1,5 +1,3 @@
-#nullable disable annotations
-
 using System.Windows.Forms;
 using System.Drawing;
 

@@ -1,5 +1,3 @@
-#nullable disable
-
 using System;
 using System.IO;
 using Microsoft.Win32;
