@@ -166,7 +166,7 @@ namespace TelraDor
             {
                 serialPort.Open(); } 
             catch
-            { return string.Empty;     } ;
+            { return string.Empty; }
 
 
             receivedLine = string.Empty;
@@ -218,9 +218,8 @@ namespace TelraDor
                     {
                         // The type is the text after the first 'N'; for example "…-Device-N 2…"
                         // gives "CAN2".
-                        string[] validDevice_split = receivedLine.Split('N');
                         i = -1;
-                        return "CAN" + validDevice_split[1].Trim();
+                        return "CAN" + receivedLine.Split('N')[1].Trim();
                     }
                 }
                 // if no serial communication / no deviceType
@@ -249,10 +248,7 @@ namespace TelraDor
                         if (bufferUsage > 100) { bufferUsage = 100; }
                         else if (bufferUsage < 0) { bufferUsage = 0; }
 
-                        string newSerialData = serialPort.ReadExisting();
-
-
-                        serialBufferString += newSerialData;
+                        serialBufferString += serialPort.ReadExisting();
 
                     }
                     catch (Exception)
